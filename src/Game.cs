@@ -72,11 +72,11 @@ public class Game : MonoBehaviour
 			OnPulse.Invoke(_pulse, _pulse % pulsesPerBeat);
 
 			nextBeatPulses--;
-			// After hitting zero the count reloads to pulsesPerBeat, so a beat fires on every
-			// pulsesPerBeat + 1 pulses; with 4 that is every fifth pulse.
+			// After passing zero the count reloads to pulsesPerBeat - 1, so a beat fires on every
+			// pulsesPerBeat pulses; with 4 that is every fourth pulse.
 			if (nextBeatPulses < 0)
 			{
-				nextBeatPulses = pulsesPerBeat;
+				nextBeatPulses = pulsesPerBeat - 1;
 				_beat++;
 
 				// Pre events go before main ones so passengers act before other listeners see the
