@@ -171,10 +171,10 @@ public class PlaneGrid : MonoBehaviour
             {
                 var seat = map[x, z];
 
-                // Hue 0 for negative karma, 0.75 otherwise; saturation grows with negative karma
-                // only, e.g. karma -2 gives 0.5 and karma -4 or less gives 1, while zero or
-                // positive karma stays grey.
-                seat.colorFloor = Color.HSVToRGB(seat.karma < 0 ? 0 : 0.75f, Mathf.Clamp01(-seat.karma / 4f), 0.75f);
+                // Hue 0 for negative karma, 0.75 otherwise; saturation grows with the karma's
+                // magnitude, e.g. karma -2 or +2 gives 0.5 and 4 or more either way gives 1, while
+                // zero karma stays grey.
+                seat.colorFloor = Color.HSVToRGB(seat.karma < 0 ? 0 : 0.75f, Mathf.Clamp01(Mathf.Abs(seat.karma) / 4f), 0.75f);
                 // Format shows "+3" for positive, "-2" for negative and an empty label for zero.
                 seat.lblNumber.text = seat.karma.ToString("+0;-#;");
 
