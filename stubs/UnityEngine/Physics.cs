@@ -161,24 +161,4 @@ namespace UnityEngine
             touching = now;
         }
     }
-
-    /// <summary>An orthographic camera on a screen of 800 by 600 pixels: screen point (sx, sy) lies at
-    /// position + right * (sx - 400) / 300 * orthographicSize + up * (sy - 300) / 300 * orthographicSize,
-    /// and its ray goes along forward.</summary>
-    public class Camera : Behaviour
-    {
-        const float HalfWidth = 400, HalfHeight = 300;
-        public float orthographicSize = 5;
-
-        public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position
-            + transform.right * ((pos.x - HalfWidth) / HalfHeight * orthographicSize)
-            + transform.up * ((pos.y - HalfHeight) / HalfHeight * orthographicSize), transform.forward);
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var d = position - transform.position;
-            return new Vector3(HalfWidth + Vector3.Dot(d, transform.right) / orthographicSize * HalfHeight,
-                HalfHeight + Vector3.Dot(d, transform.up) / orthographicSize * HalfHeight, Vector3.Dot(d, transform.forward));
-        }
-    }
 }
