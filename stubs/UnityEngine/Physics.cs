@@ -139,9 +139,10 @@ namespace UnityEngine
         /// overlap another: OnTriggerEnter for a trigger, OnCollisionEnter for a solid collider.</summary>
         internal static void Step()
         {
-            var bodies = Simulation.Active().OfType<Rigidbody>().ToArray();
+            var active = Simulation.Active();
+            var bodies = active.OfType<Rigidbody>().ToArray();
             foreach (var body in bodies) body.Integrate(Time.fixedDeltaTime);
-            var colliders = Simulation.Active().OfType<Collider>().ToArray();
+            var colliders = active.OfType<Collider>().ToArray();
             var now = new HashSet<(Collider, Collider)>();
             foreach (var body in bodies)
             {
