@@ -3,7 +3,7 @@ using UnityEngine;
 public class CharBaby : CharBase
 {
 	public AudioClip sndCry;
-	int curr;
+	int beatInCycle;
 
 	void Cry()
 	{
@@ -11,10 +11,10 @@ public class CharBaby : CharBase
 			return;
 		
 		ent.HeadBump();
-		// Starts a ripple from this seat with 5 as the third argument; the returned state is
-		// changed here before the grid next advances it.
-		AutomataState curr = ent.seat.grid.AddRipple(ent.seat.x, ent.seat.z, 5, this);
-		curr.instigatorSound = sndCry;
+		// Starts a ripple of ttl 5 from this seat; the returned state is changed here before the
+		// grid next advances it.
+		AutomataState ripple = ent.seat.grid.AddRipple(ent.seat.x, ent.seat.z, 5, this);
+		ripple.instigatorSound = sndCry;
 		
 		Game.instance.ui.Play(sndCry);
 	}
@@ -26,11 +26,11 @@ public class CharBaby : CharBase
 	protected override void OnBeatAction(int absBeat, Entity ent)
 	{
 		// Cries on the first four beats of every eight, then stays quiet for four.
-		if (curr < 4)
+		if (beatInCycle < 4)
 			Cry();
 
-		curr++;
-		if (curr >= 8)
-			curr = 0;
+		beatInCycle++;
+		if (beatInCycle >= 8)
+			beatInCycle = 0;
 	}
 }

@@ -5,15 +5,14 @@ public class CharBro : CharBase
 	public AudioClip sndBro;
 	public int wait = 8;
 
-	void Bro()
+	void Shout()
 	{
-		Entity ent = GetComponent<Entity>();
 		if (ent.seat)
 		{
 			ent.HeadBump();
-			AutomataState curr = ent.seat.grid.AddRipple(ent.seat.x, ent.seat.z, 3, this);
-			curr.karmaDelta = -2;
-			curr.instigatorSound = sndBro;
+			AutomataState ripple = ent.seat.grid.AddRipple(ent.seat.x, ent.seat.z, 3, this);
+			ripple.karmaDelta = -2;
+			ripple.instigatorSound = sndBro;
 			
 			Game.instance.ui.Play(sndBro);
 		}
@@ -37,7 +36,7 @@ public class CharBro : CharBase
 			// After a shout the next one comes 20 pulses later unless another bro's ripple cuts
 			// that short.
 			wait = 20;
-			Bro();
+			Shout();
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class CharSalaryman : CharBase
 {
-	Queue<AutomataState>  q = new Queue<AutomataState>();
+	Queue<AutomataState>  relays = new Queue<AutomataState>();
 
 	public override void OnRippleTouch(AutomataState state)
 	{
@@ -13,22 +13,22 @@ public class CharSalaryman : CharBase
 
 		// Relays the sound as a fresh ripple from this seat: a new instigator, a cleared visited
 		// set and ttl 1.
-		var curr = state.Clone();
-		curr.instigator = this;
-		curr.pending.Clear();
-		curr.pending.Enqueue(ent.seat);
-		curr.visited.Clear();
-		curr.ttl = 1;
+		var relay = state.Clone();
+		relay.instigator = this;
+		relay.pending.Clear();
+		relay.pending.Enqueue(ent.seat);
+		relay.visited.Clear();
+		relay.ttl = 1;
 
-		q.Enqueue(curr);
+		relays.Enqueue(relay);
 	}
 
 	protected override void OnBeatAction(int absBeat, Entity ent)
 	{
 		// Sends at most one queued relay per beat, so several touches are spread over later beats.
-		if (q.Count > 0)
+		if (relays.Count > 0)
 		{
-			var state = q.Dequeue();
+			var state = relays.Dequeue();
 			ent.seat.grid.automata.Add(state);
 			ent.HeadBump();
 			
