@@ -38,14 +38,14 @@ public class Plane : MonoBehaviour
 
 		for (int i = 0; i < projectedPathSpheres.Length; i++)
 		{
-			var container = projectedPathSpheres[i] = GameObject.CreatePrimitive(PrimitiveType.Sphere).transform;
-			container.parent = projectedPath.transform;
+			var sphere = projectedPathSpheres[i] = GameObject.CreatePrimitive(PrimitiveType.Sphere).transform;
+			sphere.parent = projectedPath.transform;
 
-			DestroyImmediate(container.GetComponent<Collider>());
+			DestroyImmediate(sphere.GetComponent<Collider>());
 
-			container.gameObject.layer = LayerMask.NameToLayer("ExteriorObject");
+			sphere.gameObject.layer = LayerMask.NameToLayer("ExteriorObject");
 
-			Renderer rend = container.GetComponent<Renderer>();
+			Renderer rend = sphere.GetComponent<Renderer>();
 			rend.material.color = Color.green;
 		}
 
@@ -78,8 +78,8 @@ public class Plane : MonoBehaviour
 		var force_buoyancy = Vector3.up * (1f + Vector3.Dot(transform.up, Vector3.forward));
 		var force_fwd      = transform.forward;
 		// Drag only acts above MaxVelocity; Min with 0 keeps it from speeding a slow plane.
-		var fowrd_drag     = transform.forward * Mathf.Min(0, MaxVelocity - Vector3.Dot(transform.forward, body.velocity));
-		var force_total    = force_buoyancy + force_fwd + fowrd_drag + force_weight;
+		var force_drag     = transform.forward * Mathf.Min(0, MaxVelocity - Vector3.Dot(transform.forward, body.velocity));
+		var force_total    = force_buoyancy + force_fwd + force_drag + force_weight;
 
 		// Turns the nose gradually toward the direction of travel, keeping the current up.
 		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(body.velocity, transform.up), dirByBodyVelLerp * Time.fixedDeltaTime);
@@ -88,7 +88,7 @@ public class Plane : MonoBehaviour
 		DrawF(force_weight, Color.gray);
 		DrawF(force_buoyancy, Color.magenta);
 		DrawF(force_fwd, Color.blue);
-		DrawF(fowrd_drag, Color.cyan);
+		DrawF(force_drag, Color.cyan);
 		// Scales only the vertical part, so lift and weight outweigh the push along the nose.
 		force_total.y *= 9f;
 		body.AddForce(force_total);
@@ -160,13 +160,9 @@ public class Plane : MonoBehaviour
 		interior.transform.rotation = interiorHandle.transform.rotation;
 
 		int i = 0;
-		foreach (var vv in PredictiveLine(projectedPathSpheres.Length))
+		foreach (var step in PredictiveLine(projectedPathSpheres.Length))
 		{
-			var pos  = vv.Key;
-			var next = vv.Value;
-
-			var container = projectedPathSpheres[i++];
-			container.position = next;
+			projectedPathSpheres[i++].position = step.Value;
 		}
 	}
 
@@ -203,12 +199,12 @@ public class Plane : MonoBehaviour
 	{
 		get
 		{
-			float zzz = -transform.localRotation.eulerAngles.z;
+			float roll = -transform.localRotation.eulerAngles.z;
 			// Maps the roll into -180 to 180 degrees with right roll positive; 350 degrees reads
 			// as 10.
-			if (zzz < -180)
-				zzz += 360;
-			return zzz;
+			if (roll < -180)
+				roll += 360;
+			return roll;
 		}
 	}
 
@@ -217,10 +213,10 @@ public class Plane : MonoBehaviour
 		var body = GetComponent<Rigidbody>();
 		Gizmos.DrawLine(transform.position, transform.position + body.velocity);
 		Gizmos.color = Color.magenta;
-		foreach (var vv in PredictiveLine(PredictSpheres))
+		foreach (var step in PredictiveLine(PredictSpheres))
 		{
-			var pos  = vv.Key;
-			var next = vv.Value;
+			var pos  = step.Key;
+			var next = step.Value;
 			if (Input.GetKey(KeyCode.D))
 			{
 				Debug.DrawLine(pos, next, Color.cyan, 15);
