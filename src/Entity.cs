@@ -25,8 +25,8 @@ public class Entity : MonoBehaviour
 		if (Game.instance.ui.tutorial == null)
 		{
 			// The format writes "+3", "-2" and "+0".
-			string effMood = description + "\n\nMOOD: " + effectiveMood.ToString("+0;-#;+0");
-			Game.instance.ui.Info(name, effMood, sprite);
+			string info = description + "\n\nMOOD: " + effectiveMood.ToString("+0;-#;+0");
+			Game.instance.ui.Info(name, info, sprite);
 		}
 	}
 

@@ -98,13 +98,13 @@ public class PlaneGrid : MonoBehaviour
                 if (!InsidePlaneCoords(ix, iz)) 
                     continue;
 
-                Seat seatSample = map[ix, iz];
+                Seat neighbour = map[ix, iz];
                 // Neighbours are marked visited when queued, not when dequeued, so a seat
                 // reachable from two sides is enqueued only once.
-                if (!state.visited.Contains(seatSample))
+                if (!state.visited.Contains(neighbour))
                 {
-                    state.visited.Add(seatSample);
-                    state.pending.Enqueue(seatSample);
+                    state.visited.Add(neighbour);
+                    state.pending.Enqueue(neighbour);
                 }
             }
         }
@@ -249,45 +249,45 @@ public class PlaneGrid : MonoBehaviour
                 seat.hallway = c == ' ';
                 seat.usable = c != 'A' && c != ' ';
 
-                Entity entityPrefab = null;
+                Entity entity = null;
 
                 switch (e)
                 {
                     case 'S':
-                        entityPrefab = GameObject.Instantiate(prefabEntSalaryman);
-                        entityPrefab.personalityMood = 0;
+                        entity = GameObject.Instantiate(prefabEntSalaryman);
+                        entity.personalityMood = 0;
                         break;
                     case 'R':
-                        entityPrefab = GameObject.Instantiate(prefabEntRegular);
-                        entityPrefab.personalityMood = 0;
+                        entity = GameObject.Instantiate(prefabEntRegular);
+                        entity.personalityMood = 0;
                         break;
                     case '-':
-                        entityPrefab = GameObject.Instantiate(prefabEntRegular);
-                        entityPrefab.personalityMood = -1;
+                        entity = GameObject.Instantiate(prefabEntRegular);
+                        entity.personalityMood = -1;
                         break;
                     case '2':
-                        entityPrefab = GameObject.Instantiate(prefabEntRegular);
-                        entityPrefab.personalityMood = -2;
+                        entity = GameObject.Instantiate(prefabEntRegular);
+                        entity.personalityMood = -2;
                         break;
                     case '+':
-                        entityPrefab = GameObject.Instantiate(prefabEntRegular);
-                        entityPrefab.personalityMood = +1;
+                        entity = GameObject.Instantiate(prefabEntRegular);
+                        entity.personalityMood = +1;
                         break;
                 }
 
-                if (entityPrefab)
+                if (entity)
                 {
-                    AddEntity(entityPrefab, seat);
+                    AddEntity(entity, seat);
                 }
 
-                if (_colors.TryGetValue(c, out var _color))
+                if (_colors.TryGetValue(c, out var color))
                 {
-                    seat.colorSeat = _color;
+                    seat.colorSeat = color;
                 }
 
-                if (_steerings.TryGetValue(c, out var _steer))
+                if (_steerings.TryGetValue(c, out var steer))
                 {
-                    seat.steer = _steer;
+                    seat.steer = steer;
                 }
             }
         }
@@ -333,24 +333,24 @@ public class PlaneGrid : MonoBehaviour
         Game.instance.plane.steerRoll = Mathf.Lerp(Game.instance.plane.steerRoll, steerTarget.x, karmaLerp * Time.deltaTime);
         Game.instance.plane.steerAltitude = Mathf.Lerp(Game.instance.plane.steerAltitude, steerTarget.y, karmaLerp * Time.deltaTime);
 
-        Ray r = cam.ScreenPointToRay(Input.mousePosition);
+        Ray ray = cam.ScreenPointToRay(Input.mousePosition);
         // While dragging, only the Interior layer is hit so the ray reaches seats instead of the
         // dragged passenger.
         var visible = (dragging == null ? LayerMask.GetMask("InteriorEntity") : LayerMask.GetMask("Interior"));
-        if (Physics.Raycast(r, out var rih, 1000, visible))
+        if (Physics.Raycast(ray, out var hit, 1000, visible))
         {
-            Debug.DrawLine(rih.point + rih.normal, rih.point + rih.normal + Vector3.right);
-            Debug.DrawLine(rih.point + rih.normal, rih.point + rih.normal + Vector3.forward);
+            Debug.DrawLine(hit.point + hit.normal, hit.point + hit.normal + Vector3.right);
+            Debug.DrawLine(hit.point + hit.normal, hit.point + hit.normal + Vector3.forward);
 
             if (dragging)
             {
                 // Pulled back one unit along the ray so the passenger stays in front of the
                 // surface under the cursor.
-                dragging.transform.position = rih.point - r.direction;
+                dragging.transform.position = hit.point - ray.direction;
 
                 if (Input.GetMouseButtonUp(0))
                 {
-                    var seat = rih.transform.GetComponent<Seat>();
+                    var seat = hit.transform.GetComponent<Seat>();
                     // A drop is accepted only onto a usable, empty seat; otherwise the passenger
                     // snaps back to its current seat below.
                     if (seat != null && seat.usable && seat.entity == null)
@@ -372,7 +372,7 @@ public class PlaneGrid : MonoBehaviour
             }
             else
             {
-                var ent = rih.transform.GetComponent<Entity>();
+                var ent = hit.transform.GetComponent<Entity>();
                 if (ent != null)
                 {
                     ent.LoadInfo();

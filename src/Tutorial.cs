@@ -49,8 +49,8 @@ public class Tutorial : MonoBehaviour
 
         var grid = FindObjectOfType<PlaneGrid>();
         // Picks a random usable empty seat; First throws if every usable seat is occupied.
-        Seat avail = grid.map.OfType<Seat>().Where(s => s && s.usable && s.entity == null).OrderBy(x => UnityEngine.Random.value).First();
-        grid.AddEntity(GameObject.Instantiate(grid.prefabEntBaby), avail);
+        Seat babySeat = grid.map.OfType<Seat>().Where(s => s && s.usable && s.entity == null).OrderBy(x => UnityEngine.Random.value).First();
+        grid.AddEntity(GameObject.Instantiate(grid.prefabEntBaby), babySeat);
 
         yield return new WaitForSeconds(TimeDelay);
 
@@ -63,16 +63,16 @@ public class Tutorial : MonoBehaviour
         theCheckpoint.transform.position = Vector3.one * 1000;
         while (Game.instance.checkpoints == currPoints)
         {
-            var fdist = Vector3.Dot(theCheckpoint.transform.position - plane.transform.position, plane.transform.forward);
+            var forwardDistance = Vector3.Dot(theCheckpoint.transform.position - plane.transform.position, plane.transform.forward);
             // The checkpoint is re-placed whenever it falls behind the plane or more than 150
             // units ahead, keeping it reachable until one is collected.
-            if (fdist < -5 || fdist > 150)
+            if (forwardDistance < -5 || forwardDistance > 150)
             {
                 // Horizontal forward and right are used so the checkpoint sits 100 units ahead and
                 // 5 to the right at the plane's height, whatever its pitch or roll.
                 theCheckpoint.transform.position = plane.transform.position +
                         (Vector3.ProjectOnPlane(plane.transform.forward, Vector3.up).normalized * 100) +
-                        (Vector3.ProjectOnPlane(plane.transform.right, Vector3.up).normalized * (5));
+                        (Vector3.ProjectOnPlane(plane.transform.right, Vector3.up).normalized * 5);
             }
             yield return null;
         }
@@ -81,10 +81,10 @@ public class Tutorial : MonoBehaviour
         Info("Archetypes", "'Bros' tend to be a annoyance. Keep them separated (or join them for chaotic steering!)", null);
 
         // Take(2) may yield fewer than two bros if fewer empty usable seats remain.
-        var avail2 = grid.map.OfType<Seat>().Where(s => s && s.usable && s.entity == null).OrderBy(x => UnityEngine.Random.value).Take(2);
-        foreach (var av in avail2)
+        var broSeats = grid.map.OfType<Seat>().Where(s => s && s.usable && s.entity == null).OrderBy(x => UnityEngine.Random.value).Take(2);
+        foreach (var broSeat in broSeats)
         {
-            grid.AddEntity(GameObject.Instantiate(grid.prefabEntBro), av);
+            grid.AddEntity(GameObject.Instantiate(grid.prefabEntBro), broSeat);
         }
 
         yield return new WaitForSeconds(TimeDelay);
