@@ -116,19 +116,19 @@ public class PlaneGrid : MonoBehaviour
     /// </summary>
     private void RefreshSteer()
     {
-        var steerTarget = Vector2.zero;
+        var steerSum = Vector2.zero;
         var steerCount = new Vector2Int(0, 0);
         foreach (var seat in seatsSteerable)
         {
-            steerTarget += seat.karma * seat.steer;
+            steerSum += seat.karma * seat.steer;
             if (seat.steer.x != 0) steerCount.x++;
             if (seat.steer.y != 0) steerCount.y++;
         }
 
         // Dividing by the per-axis seat count gives the mean; if no seat steers on an axis the
         // count is zero and the float result is NaN or infinity.
-        this.steerTarget.x = -karmaSteerRollMult * steerTarget.x / steerCount.x;
-        this.steerTarget.y = -karmaSteerPitchMult * steerTarget.y / steerCount.y;
+        this.steerTarget.x = -karmaSteerRollMult * steerSum.x / steerCount.x;
+        this.steerTarget.y = -karmaSteerPitchMult * steerSum.y / steerCount.y;
     }
     /// <summary>
     /// Order matters: karma is cleared, ripples add their deltas, then each seated passenger adds

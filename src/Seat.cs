@@ -32,9 +32,9 @@ public class Seat : MonoBehaviour
         set
         {
             _colorSeat = value;
-            foreach (var seat in colorBodies)
+            foreach (var colorBody in colorBodies)
             {
-                seat.material.color = value;
+                colorBody.material.color = value;
             }
         }
     }
